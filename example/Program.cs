@@ -1,5 +1,6 @@
 using System;
 using KNmBeconBD;
+using Microsoft.VisualBasic;
 
 namespace Example
 {
@@ -11,7 +12,8 @@ namespace Example
     {
         static void Main(string[] args)
         {
-            using (var becon = new KNmBecon())
+            // Created by its ProgId, as the desktop client creates it.
+            using (var becon = (KNmBecon)Interaction.CreateObject("KNmBeconBD.KNmBecon"))
             {
                 becon.Set_Appserver(args[0], args[1]);
                 object dataOut;

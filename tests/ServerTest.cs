@@ -11,13 +11,13 @@ namespace KNmBeconBD.Tests
 {
     /// <summary>
     /// Each test gets its own stand-in application server on a free loopback port and a KNmBecon
-    /// connected to it, as the desktop client makes one.
+    /// created by its ProgId and connected to it, as the desktop client makes one.
     /// </summary>
     public abstract class ServerTest : IDisposable
     {
         protected readonly int Port;
         protected ServiceHost Host;
-        protected readonly KNmBecon Becon = new KNmBecon();
+        protected readonly KNmBecon Becon = (KNmBecon)Microsoft.VisualBasic.Interaction.CreateObject("KNmBeconBD.KNmBecon");
 
         protected ServerTest()
         {
