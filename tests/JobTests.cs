@@ -99,18 +99,18 @@ namespace KNmBeconBD.Tests
         public void AS_GetProviderNames_names_the_providers()
         {
             Login();
-            var name = Provider(RowA, RowB);
-            Assert.Contains(name, ((string)Becon.AS_GetProviderNames()).Split(','));
+            StoreRows(RowA, RowB);
+            Assert.Contains(ProviderName, ((string)Becon.AS_GetProviderNames()).Split(','));
         }
 
         [Fact]
         public void AS_GetRecords_gives_the_records_and_their_count()
         {
             Login();
-            var name = Provider(RowA, RowB);
+            StoreRows(RowA, RowB);
             int count;
             object parameters = new object[] { "k2" }, owner = null;
-            var records = Becon.AS_GetRecords(name, -1, out count, 0, "SELECT", ref parameters, ref owner);
+            var records = Becon.AS_GetRecords(ProviderName, -1, out count, 0, "SELECT", ref parameters, ref owner);
             Assert.Equal(new object[] { RowB }, records);
             Assert.Equal(1, count);
         }
@@ -121,9 +121,9 @@ namespace KNmBeconBD.Tests
             Login();
             int errors, count;
             object owner = null, parameters = DBNull.Value;
-            Assert.Equal(DBNull.Value, Becon.AS_ApplyUpdates("dsp" + Port, new object[] { RowA, RowB }, 0, out errors, ref owner));
+            Assert.Equal(DBNull.Value, Becon.AS_ApplyUpdates(ProviderName, new object[] { RowA, RowB }, 0, out errors, ref owner));
             Assert.Equal(0, errors);
-            Becon.AS_GetRecords("dsp" + Port, -1, out count, 0, null, ref parameters, ref owner);
+            Becon.AS_GetRecords(ProviderName, -1, out count, 0, null, ref parameters, ref owner);
             Assert.Equal(2, count);
         }
 
@@ -132,24 +132,24 @@ namespace KNmBeconBD.Tests
         {
             Login();
             object parameters = new object[] { "x", 1 }, owner = null;
-            Becon.AS_Execute("dsp" + Port, "UPDATE", ref parameters, ref owner);
-            Assert.Equal(new object[] { "x", 1 }, Becon.AS_GetParams("dsp" + Port, ref owner));
+            Becon.AS_Execute(ProviderName, "UPDATE", ref parameters, ref owner);
+            Assert.Equal(new object[] { "x", 1 }, Becon.AS_GetParams(ProviderName, ref owner));
         }
 
         [Fact]
         public void AS_RowRequest_gives_the_row()
         {
             Login();
-            var name = Provider(RowA, RowB);
+            StoreRows(RowA, RowB);
             object owner = null;
-            Assert.Equal(RowB, Becon.AS_RowRequest(name, new object[] { "k2" }, 0, ref owner));
+            Assert.Equal(RowB, Becon.AS_RowRequest(ProviderName, new object[] { "k2" }, 0, ref owner));
         }
 
         [Fact]
         public void AS_DataRequest_gives_the_data()
         {
             Login();
-            Assert.Equal(new object[] { "q", 1 }, Becon.AS_DataRequest("dsp" + Port, new object[] { "q", 1 }));
+            Assert.Equal(new object[] { "q", 1 }, Becon.AS_DataRequest(ProviderName, new object[] { "q", 1 }));
         }
 
         [Fact]

@@ -58,7 +58,7 @@ namespace KNmBeconBD.Tests
             RestartHost();
             int errors;
             object owner = null;
-            Assert.Equal(DBNull.Value, Becon.AS_ApplyUpdates("dsp" + Port, new object[0], 0, out errors, ref owner));
+            Assert.Equal(DBNull.Value, Becon.AS_ApplyUpdates(ProviderName, new object[0], 0, out errors, ref owner));
         }
 
         [Fact]
@@ -84,7 +84,7 @@ namespace KNmBeconBD.Tests
             Login();
             RestartHost();
             object parameters = "", owner = null;
-            Assert.Throws<COMException>(() => Becon.AS_Execute("dsp" + Port, "", ref parameters, ref owner));
+            Assert.Throws<COMException>(() => Becon.AS_Execute(ProviderName, "", ref parameters, ref owner));
         }
 
         [Fact]
@@ -100,13 +100,13 @@ namespace KNmBeconBD.Tests
         public void AS_GetRecords_sends_a_scalar_or_null_Params_as_an_array_and_hands_back_empty()
         {
             Login();
-            var name = Provider(new object[] { "k1", "a" }, new object[] { "k2", "b" });
+            StoreRows(new object[] { "k1", "a" }, new object[] { "k2", "b" });
             int count;
             object owner = null, scalar = "k1", none = DBNull.Value;
-            Becon.AS_GetRecords(name, -1, out count, 0, null, ref scalar, ref owner);
+            Becon.AS_GetRecords(ProviderName, -1, out count, 0, null, ref scalar, ref owner);
             Assert.Equal(1, count);
             Assert.Equal("", scalar);
-            Becon.AS_GetRecords(name, -1, out count, 0, null, ref none, ref owner);
+            Becon.AS_GetRecords(ProviderName, -1, out count, 0, null, ref none, ref owner);
             Assert.Equal(2, count);
             Assert.Equal("", none);
         }
@@ -115,8 +115,8 @@ namespace KNmBeconBD.Tests
         public void AS_DataRequest_sends_null_as_empty_and_rejects_a_non_array()
         {
             Login();
-            Assert.Equal(new object[] { "" }, Becon.AS_DataRequest("dsp" + Port, DBNull.Value));
-            Assert.Throws<InvalidCastException>(() => Becon.AS_DataRequest("dsp" + Port, "x"));
+            Assert.Equal(new object[] { "" }, Becon.AS_DataRequest(ProviderName, DBNull.Value));
+            Assert.Throws<InvalidCastException>(() => Becon.AS_DataRequest(ProviderName, "x"));
         }
     }
 }

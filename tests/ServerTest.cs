@@ -16,6 +16,8 @@ namespace KNmBeconBD.Tests
     public abstract class ServerTest : IDisposable
     {
         protected readonly int Port;
+        /// <summary>A data provider of this test's own.</summary>
+        protected readonly string ProviderName;
         protected ServiceHost Host;
         protected readonly KNmBecon Becon = (KNmBecon)Microsoft.VisualBasic.Interaction.CreateObject("KNmBeconBD.KNmBecon");
 
@@ -24,6 +26,7 @@ namespace KNmBeconBD.Tests
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
             Port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            ProviderName = "dsp" + Port;
             listener.Stop();
             Host = AppServer.Program.Open(Port);
             Becon.Set_Appserver("localhost", Port.ToString());
@@ -44,14 +47,11 @@ namespace KNmBeconBD.Tests
             Host = AppServer.Program.Open(Port);
         }
 
-        /// <summary>Rows stored under a provider of this test's own.</summary>
-        protected string Provider(params object[] rows)
+        protected void StoreRows(params object[] rows)
         {
-            var name = "dsp" + Port;
             int errors;
             object owner = null;
-            Becon.AS_ApplyUpdates(name, rows, 0, out errors, ref owner);
-            return name;
+            Becon.AS_ApplyUpdates(ProviderName, rows, 0, out errors, ref owner);
         }
 
         public void Dispose()

@@ -12,7 +12,7 @@ namespace AppServer
     public class AppService : IKNmBeconWCF
     {
         static readonly Dictionary<string, List<object[]>> Rows = new Dictionary<string, List<object[]>>();
-        static readonly Dictionary<string, object> Params = new Dictionary<string, object>();
+        static readonly Dictionary<string, object> ProviderParams = new Dictionary<string, object>();
 
         string user;
         object[] company;
@@ -128,7 +128,7 @@ namespace AppServer
         {
             RequireLogin();
             object stored;
-            lock (Rows) return AppService.Params.TryGetValue(ProviderName, out stored) ? stored : null;
+            lock (Rows) return ProviderParams.TryGetValue(ProviderName, out stored) ? stored : null;
         }
 
         public object AS_RowRequest(string ProviderName, object Row, int RequestType, ref object OwnerData)
@@ -141,7 +141,7 @@ namespace AppServer
         public void AS_Execute(string ProviderName, string CommandText, ref object Params, ref object OwnerData)
         {
             RequireLogin();
-            lock (Rows) AppService.Params[ProviderName] = Params;
+            lock (Rows) ProviderParams[ProviderName] = Params;
         }
     }
 }
