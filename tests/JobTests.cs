@@ -8,8 +8,6 @@ namespace KNmBeconBD.Tests
     /// <summary>One test for each job in JOBS.md; reconnect and errors are in RuleTests.</summary>
     public class JobTests : ServerTest
     {
-        static readonly object[] RowA = { "k1", "a" }, RowB = { "k2", "b" };
-
         string Printed(Action call)
         {
             var saved = Console.Out;

@@ -100,7 +100,7 @@ namespace KNmBeconBD.Tests
         public void AS_GetRecords_sends_a_scalar_or_null_Params_as_an_array_and_hands_back_empty()
         {
             Login();
-            StoreRows(new object[] { "k1", "a" }, new object[] { "k2", "b" });
+            StoreRows(RowA, RowB);
             int count;
             object owner = null, scalar = "k1", none = DBNull.Value;
             Becon.AS_GetRecords(ProviderName, -1, out count, 0, null, ref scalar, ref owner);

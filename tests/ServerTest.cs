@@ -18,6 +18,7 @@ namespace KNmBeconBD.Tests
         protected readonly int Port;
         /// <summary>A data provider of this test's own.</summary>
         protected readonly string ProviderName;
+        protected static readonly object[] RowA = { "k1", "a" }, RowB = { "k2", "b" };
         protected ServiceHost Host;
         protected readonly KNmBecon Becon = (KNmBecon)Microsoft.VisualBasic.Interaction.CreateObject("KNmBeconBD.KNmBecon");
 

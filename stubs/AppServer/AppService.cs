@@ -88,9 +88,15 @@ namespace AppServer
         {
             RequireLogin();
             var statement = pDataIN.Length > 0 ? Convert.ToString(pDataIN[0]) : "";
-            pDataOUT = statement == "" ? new object[0] : new object[] { statement };
-            pStError = statement == "" ? "The statement is empty" : "";
-            return statement == "" ? 1 : 0;
+            if (statement == "")
+            {
+                pDataOUT = new object[0];
+                pStError = "The statement is empty";
+                return 1;
+            }
+            pDataOUT = new object[] { statement };
+            pStError = "";
+            return 0;
         }
 
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)

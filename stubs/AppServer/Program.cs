@@ -25,8 +25,8 @@ namespace AppServer
 
         static void Main(string[] args)
         {
-            Open(int.Parse(args[0]));
-            Console.WriteLine("AppServer listening on net.tcp://localhost:" + args[0] + "/IKNmBeconWCF");
+            var host = Open(int.Parse(args[0]));
+            Console.WriteLine("AppServer listening on " + host.Description.Endpoints[0].Address);
             Thread.Sleep(Timeout.Infinite);
         }
     }
