@@ -117,8 +117,11 @@ namespace KNmBeconBD
         {
             g_valueA = valueA;
             g_valueB = valueB;
-            // Each call replaces the channel that every later call uses.
+            // Each call replaces the channel that every later call uses, and aborts the old one so
+            // that it and its server session end.
+            var replaced = com as IClientChannel;
             com = new ServiceWrapper<ServiceReference.IKNmBeconWCF>(valueA, valueB).Channel;
+            if (replaced != null) replaced.Abort();
         }
 
 

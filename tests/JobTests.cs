@@ -1,6 +1,8 @@
 using System;
 using System.IO;
+using System.Reflection;
 using System.Runtime.InteropServices;
+using System.ServiceModel;
 using Xunit;
 
 namespace KNmBeconBD.Tests
@@ -21,8 +23,10 @@ namespace KNmBeconBD.Tests
         public void Set_Appserver_makes_the_channel_that_later_calls_use()
         {
             var first = Login();
+            var replaced = (ICommunicationObject)typeof(KNmBecon).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Becon);
             Becon.Set_Appserver("localhost", Port.ToString());
             Assert.NotEqual(first[1], Login()[1]);
+            Assert.Equal(CommunicationState.Closed, replaced.State);
         }
 
         [Fact]
