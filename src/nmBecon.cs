@@ -17,7 +17,7 @@ namespace KNmBeconBD
         /// Must be called before any other member, because every call goes through the channel that
         /// this method creates.
         /// </summary>
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string host, string port);
 
         //-- Metodos Publicos
         int ProgramLogin(
@@ -83,8 +83,8 @@ namespace KNmBeconBD
         object g_data_in;
         object g_data_out;
         string g_Txterror;
-        string g_valueA;
-        string g_valueB;
+        string g_host;
+        string g_port;
         
         
         /// <summary>
@@ -105,7 +105,7 @@ namespace KNmBeconBD
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_port);
             int res = ProgramLogin(g_data_in, out g_data_out, out g_Txterror);
             if (res == 1)
             {
@@ -113,14 +113,14 @@ namespace KNmBeconBD
             }
         }
 
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string host, string port)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_host = host;
+            g_port = port;
             // Each call replaces the channel that every later call uses, and aborts the old one so
             // that it and its server session end.
             var replaced = com as IClientChannel;
-            com = new ServiceWrapper<ServiceReference.IKNmBeconWCF>(valueA, valueB).Channel;
+            com = new ServiceWrapper<ServiceReference.IKNmBeconWCF>(host, port).Channel;
             if (replaced != null) replaced.Abort();
         }
 
