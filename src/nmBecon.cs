@@ -174,7 +174,7 @@ namespace KNmBeconBD
             // one-element array. For example, Params = 5 is sent as { 5 }.
             if (CommandText == null) CommandText = "";
             if (Params is DBNull) Params = "";
-            object[] arrParams = Params is object[] && !(Params is DBNull) ? (object[])Params : new object[] { Params };
+            object[] arrParams = Params as object[] ?? new object[] { Params };
 
             try
             {
@@ -500,8 +500,7 @@ namespace KNmBeconBD
             try
             {
                 var arrOrdenes = (object[])pDataIN;
-                var result = com.GenerarRMT(arrOrdenes);
-                return result;
+                return com.GenerarRMT(arrOrdenes);
             }
             catch (FaultException ex)
             {
@@ -525,8 +524,7 @@ namespace KNmBeconBD
         {
             try
             {
-                var data = (object[])pDataIN;
-                com.AsignaEmpresa(data);
+                com.AsignaEmpresa((object[])pDataIN);
             }
             catch (FaultException ex)
             {
